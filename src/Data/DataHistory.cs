@@ -28,6 +28,6 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Data
         /// Null for other device types, so readers such as TaskRecover that use it unconditionally
         /// need the aggregated type.
         /// </summary>
-        public IntegratedDataHistory AggregatedHistory { get; set; }    // Present only when Devtype = 45; describes the resulting aggregate obtained by multiplexing
+        public FluxIntegratedDataClass AggregatedHistory { get; set; }    // Present only when Devtype = 45; describes the resulting aggregate obtained by multiplexing
     }
 }

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DataModels = Braroro.Elvovia.TC.Libs.DataModels;
 
 namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 {

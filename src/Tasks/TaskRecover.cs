@@ -102,7 +102,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
                 // The request repeats the stored window and unit id, so the reply's DeviceId and
                 // BeginTimestamp can be matched back to this row in HandleResponse.
-                tcpClient.Send(new FluxRequest(FluxRequestType.DataHistoryTimestamp,
+                tcpClient.Send(new FluxRequest(FluxRequestType.IntegratedDataHistory,
                                                FluxDeviceType.Detector,
                                                Data.Utils.ConvertIntervalType(request.IntervalAggregateData),
                                                request.StartTimestamp,

@@ -1,0 +1,11 @@
+using Braroro.Elvovia.TC.Omnia.FluxAdapter.Data.Models;
+
+namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Abstractions.Data
+{
+    /// <summary>
+    /// Store of the adapter's alarms.
+    /// </summary>
+    public interface IAlarmDbRepository : IRepository<AlarmDb>
+    {
+    }
+}
