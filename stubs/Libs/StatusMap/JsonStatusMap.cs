@@ -1,9 +1,10 @@
-// Stand-in for the maker's status map client: the assets of the JSON file named by the
+// Stand-in for the maker's status map client: the Assets of the JSON file named by the
 // setting StatusMap:File.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Microsoft.Extensions.Configuration;
@@ -18,7 +19,7 @@ namespace Braroro.Elvovia.TC.Libs.StatusMap
         public JsonStatusMap(IConfiguration configuration)
         {
             var options = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() } };
-            var assets = JsonSerializer.Deserialize<List<Asset>>(File.ReadAllText(configuration["StatusMap:File"]), options);
+            var assets = JsonNode.Parse(File.ReadAllText(configuration["StatusMap:File"]))["Assets"].Deserialize<List<Asset>>(options);
 
             foreach (var parameter in assets.Where(a => a.Parameters != null).SelectMany(a => a.Parameters))
             {
