@@ -144,12 +144,13 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 }
 
                 // Classification ids are matched to the response's classes by position, so their
-                // order must follow the order the device reports classes in.
+                // order must follow the order the device reports classes in; a unit unknown to the
+                // status map, or one without classifications, has none and every class is skipped.
                 var classifications = statusMap.Asset
                                                .Get(new AssetExternalKey(externalId: fluxResponse.DeviceId.ToString(),
                                                                          systemUId: config.FluxSystemUID,
                                                                          type: AssetType.DetectionUnit))
-                                               .MeasurementClassifications;
+                                               ?.MeasurementClassifications ?? new List<string>();
 
                 foreach ( var item in fluxResponse.DataHistory )
                 {

@@ -179,10 +179,12 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 messageBroker.Dispose();
             }
 
-            // Connected and Disconnected are not unsubscribed here, so a disconnect raised during
-            // Disconnect can still trigger a reconnect.
+            // Connected and Disconnected go first, so a disconnect raised during Disconnect does
+            // not reconnect the disposed task.
             if ( tcpClient != null )
             {
+                tcpClient.Connected -= TcpConnected;
+                tcpClient.Disconnected -= TcpDisconnected;
                 tcpClient.MessageReceived -= TcpMessageReceived;
                 tcpClient.SocketError -= TcpSocketError;
                 tcpClient.Disconnect();

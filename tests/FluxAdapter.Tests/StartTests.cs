@@ -10,7 +10,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tests
     public class StartTests
     {
         [Fact]
-        public void TheFactoryHostsFourTasksEachOnItsOwnConnection_AndADroppedConnectionIsOpenedAgain()
+        public void TheFactoryHostsFourTasksEachOnItsOwnConnection_AndADroppedConnectionIsOpenedAgainUntilTheTaskIsDisposed()
         {
             using var harness = new Harness();
             harness.Factory.RegisterType<ITcpClient, FakeTcpClient>();
@@ -26,6 +26,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tests
 
             var diagnosticConnection = FakeTcpClient.Instances[0];
             diagnosticConnection.Drop();
+            Assert.Equal(2, diagnosticConnection.Connects);
+
+            // Disposing disconnects, and that disconnect opens no connection again.
+            services[0].Dispose();
             Assert.Equal(2, diagnosticConnection.Connects);
         }
     }

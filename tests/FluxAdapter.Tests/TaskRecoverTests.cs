@@ -14,8 +14,8 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tests
 {
     public class TaskRecoverTests
     {
-        private static RequestHistoryDataDb Request(DateTime start, int replied) =>
-            new RequestHistoryDataDb { DetectionUnitId = 1, StartTimestamp = start, EndTimestamp = start.AddHours(1), IntervalAggregateData = 3600, Replied = replied };
+        private static RequestHistoryDataDb Request(DateTime start, int replied, int unitId = 1) =>
+            new RequestHistoryDataDb { DetectionUnitId = unitId, StartTimestamp = start, EndTimestamp = start.AddHours(1), IntervalAggregateData = 3600, Replied = replied };
 
         [Fact]
         public async Task EachTickDeletesOldRepliedRequestsAndAsksAgainForOldOpenOnes_AndTheReplyIsPublishedAndDeleted()
@@ -37,6 +37,22 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tests
             Assert.Equal(("det-11", "30"), (measure.AssociatedAsset, measure.Samples[0].Value));
             Assert.Equal(new[] { "cars", "trucks" }, measure.Classifications.Select(c => c.UId));
             Assert.Equal(new[] { slotStart.AddHours(-1) }, new RequestHistoryDataDbRepository(new FluxAdapterDbContext()).GetAll().Select(r => r.StartTimestamp));
+        }
+
+        [Fact]
+        public async Task AReplyForAUnitTheStatusMapDoesNotKnowIsPublishedWithoutClassesAndItsRequestDeleted()
+        {
+            using var harness = new Harness();
+            var start = new DateTime(2026, 1, 1, 8, 0, 0, DateTimeKind.Utc);
+            await new RequestHistoryDataDbRepository(new FluxAdapterDbContext()).Create(new[] { Request(start, 0, unitId: 2) });
+
+            harness.Start<TaskRecover>();
+            harness.Tcp.Receive(Frames.History(2, start, start.AddHours(1), Frames.Record(11, (20, 90))));
+
+            var measure = Assert.Single(Assert.Single(harness.Broker.On<MeasurementCollection>("recover-measures")));
+            Assert.Equal("det-11", measure.AssociatedAsset);
+            Assert.Empty(measure.Classifications);
+            Assert.Empty(new RequestHistoryDataDbRepository(new FluxAdapterDbContext()).GetAll());
         }
     }
 }

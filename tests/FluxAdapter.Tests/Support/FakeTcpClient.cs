@@ -35,8 +35,12 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tests.Support
             Connected?.Invoke(this, new ConnectionEventArgs { Id = "fake" });
         }
 
+        /// <summary>
+        /// Reports its own disconnect, as a client may.
+        /// </summary>
         public void Disconnect()
         {
+            Disconnected?.Invoke(this, new ConnectionEventArgs { Id = "fake" });
         }
 
         public void Send(byte[] bytes)
