@@ -20,7 +20,8 @@ namespace Braroro.Elvovia.TC.Libs.MicroserviceChassis
         /// <summary>
         /// Reads appsettings.json from the application folder and the command line (so
         /// --Section:Key=value overrides a setting), registers them with the TCP client, broker
-        /// and status map, and runs every registered service until Ctrl+C.
+        /// and status map (read once and shared by the services), and runs every registered
+        /// service until Ctrl+C.
         /// </summary>
         public static async Task Main(IDependencyFactory factory, string[] args)
         {
@@ -33,7 +34,7 @@ namespace Braroro.Elvovia.TC.Libs.MicroserviceChassis
             factory.RegisterInstance<IConfiguration>(configuration);
             factory.RegisterType<ITcpClient, SocketTcpClient>();
             factory.RegisterType<IMessageBroker, FolderMessageBroker>();
-            factory.RegisterType<IStatusMap, JsonStatusMap>();
+            factory.RegisterInstance<IStatusMap>(new JsonStatusMap(configuration));
             factory.Initialize();
 
             var services = factory.ResolveAll<HostedServiceBase>().ToList();
