@@ -22,10 +22,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
         protected readonly IStatusDbRepository statusRepository;
         private TimeSpan maxTimeSpanNoInfo;
 
-        public TaskDiagnostic(IMessageBroker messageBroker, ITcpClient tcpClient, ITaskDiagnosticConfig configuration, IStatusMap statusMap, IAssetDbRepository assetDbRepository, IAlarmDbRepository alarmRespository, IStatusDbRepository statusRepository)
+        public TaskDiagnostic(IMessageBroker messageBroker, ITcpClient tcpClient, ITaskDiagnosticConfig configuration, IStatusMap statusMap, IAssetDbRepository assetDbRepository, IAlarmDbRepository alarmRepository, IStatusDbRepository statusRepository)
             : base(configuration, tcpClient, messageBroker, statusMap, assetDbRepository)
         {
-            alarmRepository = alarmRespository ?? throw new ArgumentNullException(nameof(alarmRepository));
+            this.alarmRepository = alarmRepository ?? throw new ArgumentNullException(nameof(alarmRepository));
             this.statusRepository = statusRepository ?? throw new ArgumentNullException(nameof(statusRepository));
         }
 

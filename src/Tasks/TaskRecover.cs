@@ -26,13 +26,13 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                            Libs.Messaging.IMessageBroker messageBroker,
                            IStatusMap statusMap,
                            IAssetDbRepository assetDbRepository,
-                           IRequestHistoryDataDbRepository requestHistoryDataDbRespository) : base(config,
-                                                                                                   tcpClient,
-                                                                                                   messageBroker,
-                                                                                                   statusMap,
-                                                                                                   assetDbRepository)
+                           IRequestHistoryDataDbRepository requestHistoryDataDbRepository) : base(config,
+                                                                                                  tcpClient,
+                                                                                                  messageBroker,
+                                                                                                  statusMap,
+                                                                                                  assetDbRepository)
         {
-            this.requestHistoryDataDbRepository = requestHistoryDataDbRespository ?? throw new ArgumentNullException(nameof(requestHistoryDataDbRepository));
+            this.requestHistoryDataDbRepository = requestHistoryDataDbRepository ?? throw new ArgumentNullException(nameof(requestHistoryDataDbRepository));
         }
 
         /// <summary>
