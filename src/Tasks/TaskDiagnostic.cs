@@ -105,7 +105,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
         protected override void OnFluxResponse(FluxResponse fluxResponse)
         {
-            Asset assetDb;
+            Asset statusMapAsset;
             var alarmDbToDelete = new List<AlarmDb>();
 
             var assetTypes = new List<AssetType>
@@ -130,18 +130,18 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                     var status = (fluxResponse.EventType == 0 || fluxResponse.EventType == FluxEventType.CommunicationError) && fluxResponse.Active == true ? "Down" : "Up";
                     foreach (var type in assetTypes)
                     {
-                        assetDb = statusMap
+                        statusMapAsset = statusMap
                             .Asset
                             .Get(new AssetExternalKey($"{fluxResponse.DeviceId}", config.FluxSystemUID, type));
 
-                        SetDbStatusRepository(assetDb, status);
+                        SetDbStatusRepository(statusMapAsset, status);
                     }
 
                     if (status == "Down")
                     {
                         // Mark all sensors as Down also
-                        var assetod = statusMap.Asset.Get(new AssetExternalKey($"{fluxResponse.DeviceId}", config.FluxSystemUID, AssetType.DetectionUnit));
-                        var assetDeviceId = assetod.Id;
+                        var detectionUnit = statusMap.Asset.Get(new AssetExternalKey($"{fluxResponse.DeviceId}", config.FluxSystemUID, AssetType.DetectionUnit));
+                        var assetDeviceId = detectionUnit.Id;
                         var sensors = statusMap.Asset.GetAll(new SystemKey(AssetType.TrafficDetector, config.FluxSystemUID));
                         var sensorList = new List<Asset>();
                         foreach (var sensor in sensors)
@@ -221,14 +221,14 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 case FluxResponseType.ZoneFlowData:
                     Logger.Info($"Flux says {fluxResponse.ResponseType} from TrafficDetector {fluxResponse.ZoneId}");
 
-                    assetDb = statusMap
+                    statusMapAsset = statusMap
                         .Asset
                         .Get(new AssetExternalKey($"{fluxResponse.ZoneId}", config.FluxSystemUID, AssetType.TrafficDetector));
 
-                    SetDbStatusRepository(assetDb, "Up");
+                    SetDbStatusRepository(statusMapAsset, "Up");
 
                     // Mark up also detectionUnit and VBiD
-                    var parentParameter = assetDb.Parameters.Where(p => p.Key == "DetectionUnitId").FirstOrDefault();
+                    var parentParameter = statusMapAsset.Parameters.Where(p => p.Key == "DetectionUnitId").FirstOrDefault();
                     if (parentParameter != null)
                     {
                         var detectionUnitId = parentParameter.Value;
@@ -238,11 +238,11 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
                         foreach (var type in assetTypes)
                         {
-                            assetDb = statusMap
+                            statusMapAsset = statusMap
                                 .Asset
                                 .Get(new AssetExternalKey($"{detectionUnitExternalId}", config.FluxSystemUID, type));
 
-                            SetDbStatusRepository(assetDb, "Up");
+                            SetDbStatusRepository(statusMapAsset, "Up");
                         }
 
                     }
@@ -256,16 +256,16 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                     // broadcast once after the whole batch, not per record.
                     foreach (var dataHistory in fluxResponse.DataHistory)
                     {
-                        assetDb = statusMap
+                        statusMapAsset = statusMap
                             .Asset
                             .Get(new AssetExternalKey($"{dataHistory.ZoneId}", config.FluxSystemUID, AssetType.TrafficDetector));
 
                         Logger.Info($"Flux says {fluxResponse.ResponseType} from TrafficDetector {dataHistory.ZoneId}");
 
-                        SetDbStatusRepository(assetDb, "Up");
+                        SetDbStatusRepository(statusMapAsset, "Up");
 
                         // Mark up also detectionUnit and VBiD
-                        parentParameter = assetDb.Parameters.Where(p => p.Key == "DetectionUnitId").FirstOrDefault();
+                        parentParameter = statusMapAsset.Parameters.Where(p => p.Key == "DetectionUnitId").FirstOrDefault();
                         if (parentParameter != null)
                         {
                             var detectionUnitId = parentParameter.Value;
@@ -273,11 +273,11 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
                             foreach (var type in assetTypes)
                             {
-                                assetDb = statusMap
+                                statusMapAsset = statusMap
                                     .Asset
                                     .Get(new AssetExternalKey($"{detectionUnitExternalId}", config.FluxSystemUID, type));
 
-                                SetDbStatusRepository(assetDb, "Up");
+                                SetDbStatusRepository(statusMapAsset, "Up");
                             }
 
                         }
@@ -441,10 +441,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
         /// </summary>
         private void SendAllAlarmsToOmnia()
         {
-            var alarmes = new List<Alarm>();
+            var alarms = new List<Alarm>();
             foreach (var alarmDb in alarmRepository.GetAll())
             {
-                alarmes.Add(new Alarm
+                alarms.Add(new Alarm
                 {
                     AssociatedAsset = alarmDb.AssociatedAsset,
                     ExternalId = alarmDb.ExternalId,
@@ -456,10 +456,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 });
             }
 
-            if (alarmes.Count > 0)
+            if (alarms.Count > 0)
             {
-                Logger.Info($"Sending {alarmes.Count} open alarms");
-                messageBroker.Send(config.QueueAlarm, new AlarmCollection(alarmes));
+                Logger.Info($"Sending {alarms.Count} open alarms");
+                messageBroker.Send(config.QueueAlarm, new AlarmCollection(alarms));
             }
         }
     }

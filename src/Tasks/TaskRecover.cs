@@ -70,10 +70,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
             var items = new List<RequestHistoryDataDb>();
             // Only requests whose window ended before the current aggregation slot began are
             // taken, so a slot still being filled is never asked for again.
-            var periType = Data.Utils.GetTimeSlot(Clock.Now, config.IntervalAggregateData);
+            var timeSlot = Data.Utils.GetTimeSlot(Clock.Now, config.IntervalAggregateData);
 
-            var startTimeStamp = periType.Item1;
-            var endtTmeStamp = periType.Item2;
+            var startTimeStamp = timeSlot.Item1;
+            var endtTmeStamp = timeSlot.Item2;
 
             // The repository is the lock object, so this query, the deletes here and the lookup
             // and delete in HandleResponse never interleave across the timer and TCP threads.

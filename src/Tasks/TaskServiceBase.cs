@@ -65,11 +65,11 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
             tcpClient.Connect();
 
-            var adasDus = statusMap.Asset
-                                   .GetAll(AssetType.DetectionUnit)
-                                   .ToList();
+            var detectionUnits = statusMap.Asset
+                                          .GetAll(AssetType.DetectionUnit)
+                                          .ToList();
 
-            Logger.Info($"Detection Unit on Status Map: {adasDus.Count}");
+            Logger.Info($"Detection Unit on Status Map: {detectionUnits.Count}");
 
             StartTimer(config.Timer);
 
