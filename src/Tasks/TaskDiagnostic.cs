@@ -124,10 +124,10 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 case FluxResponseType.DetectorEvent:
                     Logger.Info($"Flux says {fluxResponse.ResponseType} {fluxResponse.EventType} {fluxResponse.EventId} {fluxResponse.Active}");
 
-                    // Only an active event whose type is 0 or CommunicationError marks the device
-                    // Down; any other event, or any inactive one, including the clearing of a
-                    // communication error, marks it Up.
-                    var status = (fluxResponse.EventType == 0 || fluxResponse.EventType == FluxEventType.CommunicationError) && fluxResponse.Active == true ? "Down" : "Up";
+                    // Only an active event whose type is NoVideo or CommunicationError marks the
+                    // device Down; any other event, or any inactive one, including the clearing of
+                    // a communication error, marks it Up.
+                    var status = (fluxResponse.EventType == FluxEventType.NoVideo || fluxResponse.EventType == FluxEventType.CommunicationError) && fluxResponse.Active == true ? "Down" : "Up";
                     foreach (var type in assetTypes)
                     {
                         statusMapAsset = statusMap
