@@ -72,9 +72,9 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Data
                 case FluxRequestType.IntegratedDataHistory:
                     // Timestamps are turned into local time before encoding because the frame
                     // carries only wall-clock fields and no zone.
-                    Start = startTimestamp.HasValue ? Convert.ToDateTime(startTimestamp).ToLocalTime() : throw new ArgumentNullException("startTimeStamp");
-                    End = endTimestamp.HasValue ? Convert.ToDateTime(endTimestamp).ToLocalTime() : throw new ArgumentNullException("endTimeStamp");
-                    deviceId = deviceId.HasValue ? Convert.ToInt32(deviceId) : throw new ArgumentNullException(nameof(deviceId));
+                    Start = startTimestamp.HasValue ? startTimestamp.Value.ToLocalTime() : throw new ArgumentNullException("startTimeStamp");
+                    End = endTimestamp.HasValue ? endTimestamp.Value.ToLocalTime() : throw new ArgumentNullException("endTimeStamp");
+                    deviceId = deviceId.HasValue ? deviceId.Value : throw new ArgumentNullException(nameof(deviceId));
                     deviceType = deviceType ?? throw new ArgumentNullException(nameof(deviceType));
                     // The 24-byte history frame has its own header layout: the length 22 is in
                     // byte 1 and bytes 2-3 are zero.

@@ -356,7 +356,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                         AssociatedAsset = statusDb.AssociatedAsset,
                         StatusTime = Clock.Now,
                         LastUpdateTime = Clock.Now,
-                        Parameters = new List<Parameter> { new Parameter { Key = 1.ToString(), Value = statusDb.Status } }
+                        Parameters = new List<Parameter> { new Parameter { Key = "1", Value = statusDb.Status } }
                     });
                 }
             }

@@ -136,7 +136,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
             Logger.Info($"Flux says {fluxResponse.ResponseType}, {nameof(fluxResponse.DataHistory)}: {fluxResponse.DataHistory.Count} records");
 
             List<Measurement> measures = new List<Measurement>();
-            RequestHistoryDataDb? request = null;
+            RequestHistoryDataDb request = null;
              
             lock (requestHistoryRepository)
             {
@@ -263,7 +263,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                 Period = config.IntervalAggregateData,
                 Accuracy = confidence * 10,
                 Type = new SampleTypeInfo(sampleType, sampleUnit),
-                Value = (value is int) ? (object)Convert.ToDouble(value) : value,
+                Value = (value is int) ? Convert.ToDouble(value) : value,
             };
         }
 #endregion

@@ -73,7 +73,6 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
             var timeSlot = Data.Utils.GetTimeSlot(Clock.Now, config.IntervalAggregateData);
 
             var startTimeStamp = timeSlot.Item1;
-            var endtTmeStamp = timeSlot.Item2;
 
             // The repository is the lock object, so this query, the deletes here and the lookup
             // and delete in HandleResponse never interleave across the timer and TCP threads.

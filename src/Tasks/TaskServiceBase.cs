@@ -107,7 +107,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
                     var fluxResponse = new Data.FluxResponse(buffer[readBytesSoFar..]);
                     // The offset grows by the parsed Length; a Length of zero would leave the
                     // offset unchanged and repeat the same parse.
-                    readBytesSoFar += (int)fluxResponse.Length;
+                    readBytesSoFar += fluxResponse.Length;
 
                     // A failure while handling a response is logged and the loop goes on, since
                     // Length has already moved the offset past it.
