@@ -41,7 +41,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Tasks
 
         #endregion
 
-        #region Background procesing
+        #region Background processing
 
         /// <summary>
         /// When the task is disabled the base loop is never started, so no timer fires and no
