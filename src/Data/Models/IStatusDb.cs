@@ -4,7 +4,7 @@ using System;
 namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Data.Models
 {
     /// <summary>
-    /// Latest status of one asset, keyed by AssociatedAsset and Type.
+    /// Latest status of one asset, keyed by AssociatedAsset.
     /// </summary>
     public interface IStatusDb
     {
