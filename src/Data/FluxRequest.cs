@@ -74,7 +74,7 @@ namespace Braroro.Elvovia.TC.Omnia.FluxAdapter.Data
                     // carries only wall-clock fields and no zone.
                     Start = startTimestamp.HasValue ? startTimestamp.Value.ToLocalTime() : throw new ArgumentNullException("startTimeStamp");
                     End = endTimestamp.HasValue ? endTimestamp.Value.ToLocalTime() : throw new ArgumentNullException("endTimeStamp");
-                    deviceId = deviceId.HasValue ? deviceId.Value : throw new ArgumentNullException(nameof(deviceId));
+                    deviceId = deviceId ?? throw new ArgumentNullException(nameof(deviceId));
                     deviceType = deviceType ?? throw new ArgumentNullException(nameof(deviceType));
                     // The 24-byte history frame has its own header layout: the length 22 is in
                     // byte 1 and bytes 2-3 are zero.
